@@ -1,0 +1,29 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization.Json;
+using DataContractSerializable;
+using System.Windows;
+using System.Windows.Controls;
+using Microsoft.Phone.Controls;
+using System.Windows.Threading;
+using VelnoNo;
+using System.Windows.Ink;
+
+namespace VelnoNo
+{
+    /// <summary>
+    /// Carries the language list produced by a fetch to DoneFetching subscribers; the list is
+    /// passed through as given.
+    /// </summary>
+    public class FetchedLanguagesEventArgs : EventArgs
+    {
+        List<MyCultureInfo> myVar;
+
+        public FetchedLanguagesEventArgs(List<MyCultureInfo> result)
+        {
+            this.myVar = result;
+        }
+
+        public List<MyCultureInfo> Result { get { return myVar; } }
+    }
+}

@@ -1,0 +1,15 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Media.Animation;
+using System.Windows.Controls.Primitives;
+using System.IO.IsolatedStorage;
+using System.Runtime.Serialization.Json;
+
+namespace VelnoNo
+{
+    /// <summary>
+    /// The ways a translation can be shared.
+    /// </summary>
+    public enum ShareMode { Email, Sms, Social };
+}
