@@ -7,9 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;
 using Microsoft.Phone.Controls;
-using Microsoft.Phone.Controls.LocalizedResources;
 using Microsoft.Phone.Shell;
-using DataContractSerializable;
 using System.Threading;
 
 namespace VelnoNo

@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization.Json;
-using DataContractSerializable;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Phone.Controls;
 using System.Windows.Threading;
 using VelnoNo;
-using System.Windows.Ink;
 
 namespace VelnoNo
 {

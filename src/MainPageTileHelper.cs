@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
+using System.Net;
 using Microsoft.Phone.Shell;
 
 namespace VelnoNo
