@@ -23,16 +23,18 @@ using Microsoft.Xna.Framework.GamerServices;
 
 public class Emulator
 {
-    private static readonly object _screenLock = new object();
-
     /// <summary>
-    /// Where the phone's screen is printed.
+    /// Where the phone's screen is printed, under a lock on the writer.
     /// </summary>
     public static TextWriter Screen = Console.Out;
 
     internal static string Title;
 
-    private readonly Type _appType;
+    private readonly string _appFile;
+
+    private readonly string _appType;
+
+    private readonly string _storageFolder;
 
     private readonly Uri _defaultPage;
 
@@ -42,7 +44,7 @@ public class Emulator
 
     private PhoneApplicationFrame _frame;
 
-    private IDictionary<string, object> _tombstoneState;
+    private MemoryStream _tombstoneState;
 
     private Uri _tombstonePage;
 
@@ -55,7 +57,9 @@ public class Emulator
         XElement manifest = XElement.Load(Path.Combine(appFolder, "WMAppManifest.xml"));
         Title = (string)manifest.Descendants("App").First().Attribute("Title");
         _defaultPage = new Uri("/" + (string)manifest.Descendants("DefaultTask").First().Attribute("NavigationPage"), UriKind.Relative);
-        _appType = Assembly.Load((string)manifest.Attribute("EntryPointAssembly")).GetType((string)manifest.Attribute("EntryPointType"));
+        _appFile = Path.Combine(appFolder, (string)manifest.Attribute("EntryPointAssembly") + ".dll");
+        _appType = (string)manifest.Attribute("EntryPointType");
+        _storageFolder = storageFolder;
         IsolatedStorageSettings.UseFolder(storageFolder);
         ShellTile.UseFolder(storageFolder, _defaultPage, Title);
         Dispatcher.Ui = _dispatcher = new Dispatcher(Unhandled);
@@ -66,11 +70,6 @@ public class Emulator
     /// </summary>
     public static void Main(string[] args)
     {
-        AssemblyLoadContext.Default.Resolving += (context, name) =>
-        {
-            string path = Path.Combine(args[0], name.Name + ".dll");
-            return File.Exists(path) ? context.LoadFromAssemblyPath(path) : null;
-        };
         Emulator phone = new Emulator(args[0], args[1]);
         Print("Actions: show, tap LABEL|NAME, type NAME TEXT, select NAME INDEX, hold NAME INDEX LABEL, answer N, wait SECONDS, back, start, resume, tiles, tile N, quit");
         phone.Launch(null);
@@ -87,7 +86,7 @@ public class Emulator
 
     public static void Print(string text)
     {
-        lock (_screenLock)
+        lock (Screen)
         {
             Screen.WriteLine(text);
             Screen.Flush();
@@ -106,11 +105,16 @@ public class Emulator
     {
         get
         {
-            if (_frame == null)
-            {
-                throw new InvalidOperationException("the app is not running");
-            }
+            CheckRunning();
             return (PhoneApplicationPage)_frame.Content;
+        }
+    }
+
+    private void CheckRunning()
+    {
+        if (_frame == null)
+        {
+            throw new InvalidOperationException("the app is not running");
         }
     }
 
@@ -138,7 +142,7 @@ public class Emulator
             switch (words[0])
             {
                 case "show":
-                    Run(Show);
+                    Show();
                     break;
                 case "tap":
                     Tap(Rest(line, 1));
@@ -173,6 +177,7 @@ public class Emulator
                     _dispatcher.WaitIdle();
                     break;
                 case "back":
+                    CheckRunning();
                     Run(() =>
                     {
                         Leave();
@@ -181,6 +186,7 @@ public class Emulator
                     });
                     break;
                 case "start":
+                    CheckRunning();
                     Run(Deactivate);
                     break;
                 case "resume":
@@ -224,9 +230,15 @@ public class Emulator
         _dispatcher.WaitIdle();
     }
 
+    /// <summary>
+    /// Creates the app in a process of its own: its assembly loaded anew, so nothing static of an
+    /// earlier run is left, and its settings read again.
+    /// </summary>
     private void Create()
     {
-        _app = (Application)Activator.CreateInstance(_appType);
+        Assembly app = new AssemblyLoadContext("app").LoadFromAssemblyPath(_appFile);
+        IsolatedStorageSettings.UseFolder(_storageFolder);
+        _app = (Application)Activator.CreateInstance(app.GetType(_appType));
         _frame = PhoneApplicationFrame.Created;
     }
 
@@ -254,13 +266,14 @@ public class Emulator
     {
         Leave();
         PhoneApplicationService.Current.Deactivate();
-        _tombstoneState = PhoneApplicationService.Current.State;
+        _tombstoneState = new MemoryStream();
+        IsolatedStorageSettings.Write(_tombstoneState, new Dictionary<string, object>(PhoneApplicationService.Current.State));
         _tombstonePage = _frame.Source;
         End("[Start] the app is tombstoned");
     }
 
     /// <summary>
-    /// Comes back to a tombstoned app: a new instance that gets the state the old one left.
+    /// Comes back to a tombstoned app: a new process whose App gets the State the old one left.
     /// </summary>
     private void Resume()
     {
@@ -269,7 +282,8 @@ public class Emulator
             throw new InvalidOperationException("no app to resume");
         }
         Create();
-        PhoneApplicationService.Current.State = _tombstoneState;
+        _tombstoneState.Position = 0;
+        PhoneApplicationService.Current.State = IsolatedStorageSettings.Read(_tombstoneState);
         _tombstoneState = null;
         PhoneApplicationService.Current.Activate();
         _frame.Navigate(_tombstonePage);
