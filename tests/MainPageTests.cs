@@ -31,6 +31,24 @@ namespace VelnoNo.Tests
         }
 
         [Fact]
+        public void SwapExchangesLanguagesAndTextsAndClearEmptiesThem()
+        {
+            using (TestPhone phone = new TestPhone())
+            {
+                phone.Launch();
+                phone.Translate(0, 1, "good morning", "buenos días");
+                phone.Do("tap swap");
+                string shown = phone.Do("show");
+                Assert.Contains("FromTextBox: buenos días\nToTextBlock: good morning", shown);
+                Assert.Contains("FromList:\n    0: * English (English)\n  > 1: * Spanish (español)", shown);
+                Assert.Contains("ToList:\n  > 0: * English (English)", shown);
+
+                phone.Do("tap clear");
+                Assert.Contains("FromTextBox: tap to type in\nToTextBlock: \n", phone.Do("show"));
+            }
+        }
+
+        [Fact]
         public void PlaySpeaksTheTranslationItCan()
         {
             using (TestPhone phone = new TestPhone())

@@ -24,8 +24,6 @@ namespace System.Windows.Controls
 
         public event RoutedEventHandler GotFocus;
 
-        public event RoutedEventHandler LostFocus;
-
         protected virtual void OnGotFocus(RoutedEventArgs e)
         {
             GotFocus?.Invoke(this, e);
@@ -33,7 +31,6 @@ namespace System.Windows.Controls
 
         protected virtual void OnLostFocus(RoutedEventArgs e)
         {
-            LostFocus?.Invoke(this, e);
         }
 
         internal void Focus(bool focused)
@@ -58,18 +55,6 @@ namespace System.Windows.Controls
         {
             get { return Content is FrameworkElement ? new[] { (FrameworkElement)Content } : Enumerable.Empty<FrameworkElement>(); }
         }
-    }
-
-    public class UserControl : ContentControl
-    {
-    }
-
-    public class Page : UserControl
-    {
-    }
-
-    public class Frame : ContentControl
-    {
     }
 
     public class ScrollViewer : ContentControl

@@ -57,7 +57,7 @@ public class Emulator
         XElement manifest = XElement.Load(Path.Combine(appFolder, "WMAppManifest.xml"));
         Title = (string)manifest.Descendants("App").First().Attribute("Title");
         _defaultPage = new Uri("/" + (string)manifest.Descendants("DefaultTask").First().Attribute("NavigationPage"), UriKind.Relative);
-        _appFile = Path.Combine(appFolder, (string)manifest.Attribute("EntryPointAssembly") + ".dll");
+        _appFile = Path.GetFullPath(Path.Combine(appFolder, (string)manifest.Attribute("EntryPointAssembly") + ".dll"));
         _appType = (string)manifest.Attribute("EntryPointType");
         _storageFolder = storageFolder;
         IsolatedStorageSettings.UseFolder(storageFolder);
@@ -259,7 +259,7 @@ public class Emulator
 
     private void Leave()
     {
-        Page.NavigatedFrom(new NavigationEventArgs(null, new Uri("app://external/")));
+        Page.NavigatedFrom(new NavigationEventArgs());
     }
 
     private void Deactivate()

@@ -9,15 +9,6 @@ namespace System.Windows.Navigation
 {
     public class NavigationEventArgs : EventArgs
     {
-        public NavigationEventArgs(object content, Uri uri)
-        {
-            Content = content;
-            Uri = uri;
-        }
-
-        public object Content { get; }
-
-        public Uri Uri { get; }
     }
 
     public delegate void NavigatedEventHandler(object sender, NavigationEventArgs e);

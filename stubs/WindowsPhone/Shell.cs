@@ -19,7 +19,7 @@ using System.Windows.Navigation;
 
 namespace Microsoft.Phone.Controls
 {
-    public class PhoneApplicationFrame : Frame
+    public class PhoneApplicationFrame : ContentControl
     {
         internal static PhoneApplicationFrame Created;
 
@@ -50,7 +50,7 @@ namespace Microsoft.Phone.Controls
             page.Parent = this;
             Content = page;
             Source = source;
-            NavigationEventArgs args = new NavigationEventArgs(page, source);
+            NavigationEventArgs args = new NavigationEventArgs();
             Navigated?.Invoke(this, args);
             page.NavigatedTo(args);
             return true;
@@ -65,7 +65,7 @@ namespace Microsoft.Phone.Controls
         public TimeSpan Duration { get; set; }
     }
 
-    public class PhoneApplicationPage : Page
+    public class PhoneApplicationPage : ContentControl
     {
         public NavigationContext NavigationContext { get; internal set; }
 

@@ -21,9 +21,9 @@ namespace System.Windows
 
     public enum FontStyle { Normal, Oblique, Italic }
 
-    public enum MessageBoxButton { OK, OKCancel }
+    public enum MessageBoxButton { OK }
 
-    public enum MessageBoxResult { None, OK, Cancel }
+    public enum MessageBoxResult { None, OK }
 
     public static class FontStyles
     {
@@ -168,7 +168,7 @@ namespace System.Windows
             Handled = handled;
         }
 
-        public Exception ExceptionObject { get; set; }
+        public Exception ExceptionObject { get; }
 
         public bool Handled { get; set; }
     }

@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace Microsoft.Xna.Framework.GamerServices
 {
-    public enum MessageBoxIcon { None, Error, Warning, Alert }
+    public enum MessageBoxIcon { None }
 
     public class GuideAlreadyVisibleException : Exception
     {
