@@ -157,10 +157,6 @@ namespace System.Windows.Controls
             {
                 return (FrameworkElement)item;
             }
-            if (ItemTemplate == null)
-            {
-                return new TextBlock { Text = item.ToString(), Parent = this };
-            }
             return ItemTemplate.LoadContent(item, this);
         }
     }
