@@ -29,6 +29,7 @@ namespace VelnoNo
 
         // Properties
         private static bool _isConnected;
+        private static readonly object _isConnectedLock = new object();
         public static bool IsConnected
         {
             get
@@ -41,14 +42,18 @@ namespace VelnoNo
             }
             private set
             {
-                if (_isConnected != value)
+                // Checks finish on several thread-pool threads; one at a time sees the change.
+                lock (_isConnectedLock)
                 {
-                    _isConnected = value;
+                    if (_isConnected != value)
+                    {
+                        _isConnected = value;
 
-                    // Fires on the thread-pool thread that ran the check, so handlers touching UI
-                    // must marshal to the dispatcher.
-                    if (value && ConnectionEstablished != null)
-                        ConnectionEstablished();
+                        // Fires on the thread-pool thread that ran the check, so handlers touching UI
+                        // must marshal to the dispatcher.
+                        if (value && ConnectionEstablished != null)
+                            ConnectionEstablished();
+                    }
                 }
             }
         }

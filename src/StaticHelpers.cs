@@ -33,7 +33,7 @@ namespace VelnoNo
             if (_version == null)
             {
                 string chckStr = Assembly.GetExecutingAssembly().FullName.Split('=')[1];                
-                _version = chckStr.Split(',')[0].Substring(0, 3);
+                _version = string.Join(".", chckStr.Split(',')[0].Split('.'), 0, 2);
             }
 
             return _version;

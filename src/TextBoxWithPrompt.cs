@@ -81,9 +81,14 @@ namespace VelnoNo
 
             set
             {
-                // Setting an empty prompt turns prompt mode off but does not clear any prompt text
-                // already showing; a null value throws.
-                this.IsUsingPrompt = (value.Length > 0);
+                // Only an empty box, or one showing the old prompt, shows the new one; an empty
+                // prompt turns prompt mode off and clears the old prompt.
+                if (this.IsUsingPrompt || this.Text.Trim().Length == 0)
+                {
+                    this.IsUsingPrompt = (value.Length > 0);
+                    this.Text = value;
+                }
+
                 this._textPrompt = value;
             }
         }
@@ -119,9 +124,8 @@ namespace VelnoNo
                     this.IsUsingPrompt = false;
                 }
 
-                // Empty input brings back the prompt only when a prompt is set; _textPrompt must
-                // not be null at this point.
-                if (value.Trim().Length == 0 && this._textPrompt.Length > 0)
+                // Empty input brings back the prompt only when a prompt is set.
+                if (value.Trim().Length == 0 && !string.IsNullOrEmpty(this._textPrompt))
                 {
                     this.IsUsingPrompt = true;
                     this.Text = TextPrompt;

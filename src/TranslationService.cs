@@ -77,6 +77,8 @@ namespace VelnoNo
 
         private Timer _retryTimer;
 
+        private readonly object _retryLock = new object();
+
         private ManualResetEvent mre = new ManualResetEvent(false);
 
         private List<MyCultureInfo> _cultureInfos = null;
@@ -123,7 +125,15 @@ namespace VelnoNo
                         DataContractSerializer dcs = new DataContractSerializer(typeof(List<string>));
                         List<string> langs = dcs.ReadObject(s) as List<string>;
 
-                        this.CultureInfos = CreateMyCultureInfos(langs);
+                        lock (this._retryLock)
+                        {
+                            // Only the first list is kept: a later one would drop the CanListen
+                            // flags already set on it.
+                            if (this._cultureInfos == null)
+                            {
+                                this.CultureInfos = CreateMyCultureInfos(langs);
+                            }
+                        }
                         success = true;
                     }
                 }
@@ -138,36 +148,42 @@ namespace VelnoNo
                     // treat as full fledged failure
                 }
 
-                if (!success)
+                // Retries from the timer and from the network event end on several threads; one at
+                // a time, and none after a list is kept. The warning is shown inside, so a retry
+                // waits for it.
+                lock (this._retryLock)
                 {
-                    // A null timer means this is the first failure: subscribe to the network event
-                    // and warn the user only once, not on every retry.
-                    if (_retryTimer == null)
+                    if (!success && this._cultureInfos == null)
                     {
-                        // A retry that starts when the connection returns and one from the timer
-                        // can both be in flight; each success unsubscribes the handler again.
-                        MyNetwork.ConnectionEstablished += this.MyNetwork_ConnectionEstablished;
-                        MyMessageBox.Show(AppResources.MsgBox_CANTCONN_text, AppResources.MsgBox_CANTCONN_caption, AppResources.MsgBox_CANTCONN_button1);
+                        // A null timer means this is the first failure: subscribe to the network event
+                        // and warn the user only once, not on every retry.
+                        if (_retryTimer == null)
+                        {
+                            // A retry that starts when the connection returns and one from the timer
+                            // can both be in flight; each success unsubscribes the handler again.
+                            MyNetwork.ConnectionEstablished += this.MyNetwork_ConnectionEstablished;
+                            MyMessageBox.Show(AppResources.MsgBox_CANTCONN_text, AppResources.MsgBox_CANTCONN_caption, AppResources.MsgBox_CANTCONN_button1);
+                        }
+                        else
+                        {
+                            _retryTimer.Dispose();
+                            _retryTimer = null;
+                        }
+
+                        // Retry once after 2 seconds; every further failure replaces this timer, so
+                        // retries continue every 2 seconds until one succeeds.
+                        this._retryTimer = new Timer((tmr) => { this.RetryLanguages(); }, null, 2000, Timeout.Infinite);
                     }
                     else
                     {
-                        _retryTimer.Dispose();
-                        _retryTimer = null;
-                    }
-
-                    // Retry once after 2 seconds; every further failure replaces this timer, so
-                    // retries continue every 2 seconds until one succeeds.
-                    this._retryTimer = new Timer((tmr) => { this.RetryLanguages(); }, null, 2000, Timeout.Infinite);
-                }
-                else
-                {
-                    // Unsubscribing when the handler was never added does nothing, so this is
-                    // harmless on a first-try success.
-                    MyNetwork.ConnectionEstablished -= MyNetwork_ConnectionEstablished;
-                    if (this._retryTimer != null)
-                    {
-                        this._retryTimer.Dispose();
-                        this._retryTimer = null;
+                        // Unsubscribing when the handler was never added does nothing, so this is
+                        // harmless on a first-try success.
+                        MyNetwork.ConnectionEstablished -= MyNetwork_ConnectionEstablished;
+                        if (this._retryTimer != null)
+                        {
+                            this._retryTimer.Dispose();
+                            this._retryTimer = null;
+                        }
                     }
                 }
             }, request);

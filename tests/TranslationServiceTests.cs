@@ -100,5 +100,26 @@ namespace VelnoNo.Tests
                 service.StopAsync().Wait();
             }
         }
+
+        [Fact]
+        public void NetworkBackDuringTheWarningKeepsTheSpokenLanguages()
+        {
+            using (TestPhone phone = new TestPhone())
+            {
+                int port = TestPhone.FreePort();
+                TestPhone.UseProxy(port);
+                TranslationService service = new TranslationService();
+                Task<List<MyCultureInfo>> fetch = Task.Run(() => Fetch(service));
+                phone.WaitFor(AppResources.MsgBox_CANTCONN_text);
+                WebApplication translator = Translator.Program.Start(port);
+                MyNetwork.DebuggerChangeStatus(true);
+                Thread.Sleep(2000);
+                Emulator.Answer(1);
+                Assert.All(fetch.Result, l => Assert.True(l.CanListen));
+                Thread.Sleep(3000);
+                Assert.All(service.CultureInfos, l => Assert.True(l.CanListen));
+                translator.StopAsync().Wait();
+            }
+        }
     }
 }
