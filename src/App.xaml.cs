@@ -246,10 +246,10 @@ namespace VelnoNo
                         // through the dispatcher; nothing happens if the frame isn't on MainPage.
                         RootFrame.Dispatcher.BeginInvoke(() =>
                         {
-                            MainPage mm = RootFrame.Content as MainPage;
-                            if (mm != null)
+                            MainPage mainPage = RootFrame.Content as MainPage;
+                            if (mainPage != null)
                             {
-                                mm.SetDataContext();
+                                mainPage.SetDataContext();
                             }
                         });
                     }

@@ -15,13 +15,13 @@ namespace VelnoNo
     /// </summary>
     public class FetchedLanguagesEventArgs : EventArgs
     {
-        List<MyCultureInfo> myVar;
+        List<MyCultureInfo> _result;
 
         public FetchedLanguagesEventArgs(List<MyCultureInfo> result)
         {
-            this.myVar = result;
+            this._result = result;
         }
 
-        public List<MyCultureInfo> Result { get { return myVar; } }
+        public List<MyCultureInfo> Result { get { return _result; } }
     }
 }

@@ -65,14 +65,14 @@ namespace VelnoNo
             string uriString = "/MainPage.xaml?" + fromS + toS + transS + destS;
 
             // clear any existing tiles that represent this one
-            ShellTile encodingTile = null;
+            ShellTile existingTile = null;
 
-            encodingTile = ShellTile.ActiveTiles
+            existingTile = ShellTile.ActiveTiles
                 .FirstOrDefault(x => x.NavigationUri.OriginalString == uriString);
 
-            if (encodingTile != null)
+            if (existingTile != null)
             {
-                encodingTile.Delete();
+                existingTile.Delete();
             }
 
             // Create the tile and pin it to Start. This will cause a navigation to start and a new instance of the application will
@@ -84,7 +84,7 @@ namespace VelnoNo
                 destTrans = destTrans.Substring(0, 90);
             }
 
-            Uri namingEncodingTile = new Uri(uriString, UriKind.Relative);
+            Uri tileUri = new Uri(uriString, UriKind.Relative);
             StandardTileData data = new StandardTileData
             {
                 Title = to.EnglishName,
@@ -93,7 +93,7 @@ namespace VelnoNo
                 BackContent = destTrans,
             };
 
-            ShellTile.Create(namingEncodingTile, data);
+            ShellTile.Create(tileUri, data);
         }
     }
 }

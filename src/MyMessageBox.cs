@@ -58,7 +58,7 @@ namespace VelnoNo
                         buttons,
                         0,
                         MessageBoxIcon.None,
-                        delegate(IAsyncResult result1) { }, null
+                        delegate(IAsyncResult asyncResult) { }, null
                         )
                     );
             }

@@ -13,27 +13,27 @@ namespace VelnoNo
         ///  Launches share activity
         /// </summary>
         /// <param name="text">The content to share</param>
-        public static void ShareText(string text, ShareMode sm)
+        public static void ShareText(string text, ShareMode shareMode)
         {
             try
             {
 #if MANGO
-                switch (sm)
+                switch (shareMode)
                 {
                     case ShareMode.Email:
-                        EmailComposeTask st = new EmailComposeTask();
-                        st.Body = text;
-                        st.Show();
+                        EmailComposeTask emailComposeTask = new EmailComposeTask();
+                        emailComposeTask.Body = text;
+                        emailComposeTask.Show();
                         return;
                     case ShareMode.Sms:
-                        var st2 = new SmsComposeTask();
-                        st2.Body = text;
-                        st2.Show();
+                        var smsComposeTask = new SmsComposeTask();
+                        smsComposeTask.Body = text;
+                        smsComposeTask.Show();
                         return;
                     case ShareMode.Social:
-                        var st3 = new ShareStatusTask();
-                        st3.Status = text;
-                        st3.Show();
+                        var shareStatusTask = new ShareStatusTask();
+                        shareStatusTask.Status = text;
+                        shareStatusTask.Show();
                         return;
                 }
 #endif

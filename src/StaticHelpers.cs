@@ -32,8 +32,8 @@ namespace VelnoNo
         {
             if (_version == null)
             {
-                string chckStr = Assembly.GetExecutingAssembly().FullName.Split('=')[1];                
-                _version = string.Join(".", chckStr.Split(',')[0].Split('.'), 0, 2);
+                string versionPart = Assembly.GetExecutingAssembly().FullName.Split('=')[1];                
+                _version = string.Join(".", versionPart.Split(',')[0].Split('.'), 0, 2);
             }
 
             return _version;

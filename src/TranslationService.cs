@@ -57,7 +57,7 @@ namespace VelnoNo
                 {
                     // The event is never reset, so after the first set later reads return at once,
                     // even if the value was later set to null.
-                    this.mre.WaitOne();
+                    this._cultureInfosSet.WaitOne();
                 }
 
                 return this._cultureInfos;
@@ -68,7 +68,7 @@ namespace VelnoNo
                 this._cultureInfos = value;
                 // Signal only after the field is written, so a woken reader never sees the old
                 // null.
-                this.mre.Set();
+                this._cultureInfosSet.Set();
             }
         }
 
@@ -79,7 +79,7 @@ namespace VelnoNo
 
         private readonly object _retryLock = new object();
 
-        private ManualResetEvent mre = new ManualResetEvent(false);
+        private ManualResetEvent _cultureInfosSet = new ManualResetEvent(false);
 
         private List<MyCultureInfo> _cultureInfos = null;
 
