@@ -11,17 +11,16 @@ namespace VelnoNo
         [Conditional("MANGO")]
         internal static void UpdatePrimaryTile(MyCultureInfo from, MyCultureInfo to, string sourceTrans, string destTrans)
         {
-            var langTo = to;
             // First() throws when no tiles are active, so the null check below never sees an empty
             // list.
             ShellTile tile = ShellTile.ActiveTiles.First();
-            if (tile != null && langTo != null)
+            if (tile != null && to != null)
             {
                 string back;
                 string title;
                 // For Hindi the back of the tile shows the source language and text instead of the
                 // target.
-                if (MyCultureInfo.IsHindi(langTo.Name))
+                if (MyCultureInfo.IsHindi(to.Name))
                 {
                     title = from.NativeName;
                     back = sourceTrans;
@@ -29,7 +28,7 @@ namespace VelnoNo
                 else
                 {
                     back = destTrans;
-                    title = langTo.NativeName;
+                    title = to.NativeName;
                 }
 
                 tile.Update(
@@ -65,9 +64,7 @@ namespace VelnoNo
             string uriString = "/MainPage.xaml?" + fromS + toS + transS + destS;
 
             // clear any existing tiles that represent this one
-            ShellTile existingTile = null;
-
-            existingTile = ShellTile.ActiveTiles
+            ShellTile existingTile = ShellTile.ActiveTiles
                 .FirstOrDefault(x => x.NavigationUri.OriginalString == uriString);
 
             if (existingTile != null)

@@ -287,12 +287,11 @@ namespace VelnoNo
         private void UpdateLanguagesWithSpoken(List<string> langs)
         {
             // Each spoken name is searched linearly in the full list, so the cost is speak count
-            // times translate count. j stays 0, so every search starts from the front.
+            // times translate count; every search starts from the front.
             List<MyCultureInfo> allLangs = this.CultureInfos;
-            int j = 0;
             for (int i = 0; i < langs.Count; i++)
             {
-                for (int q = j; q < allLangs.Count; q++)
+                for (int q = 0; q < allLangs.Count; q++)
                 {
                     // Compare case-insensitively so that a speak code matches the same translate
                     // code when only the letter case differs.
@@ -362,7 +361,7 @@ namespace VelnoNo
                     }
                 };
 
-            string rawUri = string.Format(TRANSLATE_URI, new object[] { APP_ID, System.Net.HttpUtility.UrlEncode(fromText), toLang, fromLang });
+            string rawUri = string.Format(TRANSLATE_URI, APP_ID, System.Net.HttpUtility.UrlEncode(fromText), toLang, fromLang);
             Uri uri = new Uri(rawUri);
             this.wcTranslate.OpenReadAsync(uri);
         }
@@ -380,7 +379,7 @@ namespace VelnoNo
 
              
             // http://api.microsofttranslator.com/V2/Http.svc/Speak?appId={0}&text={1}&language={2}
-            string rawUri = string.Format(SPEAK_URI, new object[] { APP_ID, System.Net.HttpUtility.UrlEncode(textToSpeak), langToSpeak });
+            string rawUri = string.Format(SPEAK_URI, APP_ID, System.Net.HttpUtility.UrlEncode(textToSpeak), langToSpeak);
             Uri uri = new Uri(rawUri);
             this.wcListen.OpenReadAsync(uri);
         }
